@@ -37,9 +37,9 @@ namespace traedatos
             }
             else
             {
-                // Any argument count other than 3 lands here and reads parametros[1]. With no
-                // arguments at all, that read throws.
-                p.conectar(parametros[1],"");
+                // Any argument count other than 3 lands here. With no arguments at all, the
+                // address is empty and the connection fails.
+                p.conectar(parametros.Length > 1 ? parametros[1] : "","");
             }
 
 
@@ -119,6 +119,13 @@ namespace traedatos
                             }
                         }
 
+                        // When every try failed, the loop stops here, so the last datalog read is
+                        // not handled again.
+                        if (0 == status)
+                        {
+                            break;
+                        }
+
                         Console.WriteLine("Datalog format = {0}", myDatalog.format);
 
                         /* Condition dependent on datalog format. */
@@ -163,6 +170,7 @@ namespace traedatos
                     if (0 == status)
                     {
                         Console.WriteLine("There was an error while retrieving the logs from the reader.");
+                        Environment.ExitCode = 1;
                     }
                 }
 
@@ -224,6 +232,7 @@ namespace traedatos
                                     + e.Message
                                     + Environment.NewLine
                                     + "Error al crear archivo");
+                    Environment.ExitCode = 1;
 
                    
 
@@ -231,6 +240,7 @@ namespace traedatos
 
             }else{
                 Console.Write("Falla al intentar conectarse al HandPunch");
+                Environment.ExitCode = 1;
                 // The failed socket is replaced with a fresh one so that the Disconnect and Detach
                 // calls below still have objects to act on.
                 myIP.Dispose();
@@ -245,8 +255,8 @@ namespace traedatos
 
             Console.WriteLine("DESCONECTADO OK");
 
-            // Exit code 0 is returned on every path, including connection and file errors.
-            Environment.Exit(0);
+            // Exit code 1 follows a connection, retrieval or file error, 0 every other path.
+            Environment.Exit(Environment.ExitCode);
            
         }
 

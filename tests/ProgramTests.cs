@@ -1,6 +1,9 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace traedatos.Tests
@@ -46,6 +49,34 @@ namespace traedatos.Tests
 
             Assert.Contains("Falla al intentar conectarse al HandPunch", output);
             Assert.False(Directory.Exists(Path.Combine(work, "registros")));
+            Assert.Contains("Falla al intentar conectarse al HandPunch", Run());
+        }
+
+        [Fact]
+        public void StopsAtDatalogThatCannotBeRead()
+        {
+            // A reader that gives one datalog, then still reports one ready but gives none.
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 3001);
+            listener.Start();
+            Task.Run(() =>
+            {
+                using (TcpClient client = listener.AcceptTcpClient())
+                {
+                    StreamReader commands = new StreamReader(client.GetStream());
+                    StreamWriter answers = new StreamWriter(client.GetStream()) { AutoFlush = true };
+                    foreach (string answer in new[] { "1", "ACCESS,12,3,2024-03-05 09:07", "1", "", "", "", "", "1" })
+                    {
+                        commands.ReadLine();
+                        answers.WriteLine(answer);
+                    }
+                }
+            });
+
+            string output = Run("127.0.0.1", "salida.csv");
+            listener.Stop();
+
+            Assert.Contains("There was an error while retrieving the logs from the reader.", output);
+            Assert.Equal("id,taCode,Date,time\n12,3,5-3-2024,9:7\n", File.ReadAllText(Path.Combine(work, "registros", "salida.csv")));
         }
 
         [Fact]
