@@ -59,7 +59,6 @@ namespace traedatos
 
             // The header goes in first so the file is never empty, even when no records are found.
             fileData.AppendLine("id,taCode,Date,time");
-            String ffff = null;
 
             myIP = new CRsiComWinsock();
             myNetwork = new CRsiNetwork();
@@ -179,22 +178,20 @@ namespace traedatos
 
                 //Generar el fichero
 
-                ffff = fileName;
-
                 // An empty file name means no third argument was given. The name then becomes the
                 // address plus the local time, for example "<ip>_05_03_2024_09_07_30.csv".
-                if (ffff.Length == 0)
+                if (fileName.Length == 0)
                 {
                     DateTime thisDay = DateTime.Now;
 
                     String formato = thisDay.ToString("dd_MM_yyyy_HH_mm_ss");
 
-                    ffff = handpunchIP + "_" + formato + ".csv";
+                    fileName = handpunchIP + "_" + formato + ".csv";
                 }
 
                 string currDirectory = Directory.GetCurrentDirectory();
                 // The path is built under the working directory, not the executable's folder.
-                string pathFichero = currDirectory + "\\registros\\" + ffff;
+                string pathFichero = currDirectory + "\\registros\\" + fileName;
 
                 // Path.GetDirectoryName is used so that a file name with subfolders in it still
                 // gets its full folder tree created.
@@ -226,7 +223,7 @@ namespace traedatos
                     Console.Write("Ha habido un error al intentar crear el fichero:"
                                     + Environment.NewLine
                                     + Environment.NewLine
-                                    + ffff
+                                    + fileName
                                     + Environment.NewLine
                                     + Environment.NewLine
                                     + e.Message
