@@ -65,7 +65,7 @@ namespace traedatos
             myRdr = new CRsiHandReader();
 
             int status=1;
-            int id;
+            int result;
             RSI_STATUS myRdrStatus = new RSI_STATUS();
             RSI_DATALOG myDatalog = new RSI_DATALOG();
 
@@ -74,8 +74,8 @@ namespace traedatos
 
             Console.Write("Conectando...\n");
 
-            id = myIP.Connect(handpunchIP);
-            if(id==1) { 
+            result = myIP.Connect(handpunchIP);
+            if(result==1) { 
          
           
                 // Address 0 selects the reader on this link before it is attached to the network
@@ -85,7 +85,7 @@ namespace traedatos
                 myNetwork.Attach(myRdr);
                 myNetwork.SetCom(myIP);
 
-                id = myRdr.CmdGetStatus(myRdrStatus);
+                result = myRdr.CmdGetStatus(myRdrStatus);
                 Console.WriteLine("CONECTADO OK\n");
 
                 logFound = (0 < myRdrStatus.dlog_rdy);
